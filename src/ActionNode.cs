@@ -242,6 +242,7 @@ public partial class ActionNode: Node
                 break;
             case ActionType.flipin:
             case ActionType.flipout:
+                ap = IsSave ? this.ActionParams as FlipActionParams : new FlipActionParams();
                 break;
             case ActionType.fold:
                 ap = IsSave ? this.ActionParams as FoldActionParams : new FoldActionParams();

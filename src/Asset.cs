@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using UnityEngine;
 
+[Serializable]
 public class Asset
 {
     //ref

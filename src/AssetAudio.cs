@@ -1,6 +1,7 @@
 using System.Xml;
 using UnityEngine;
 
+[System.Serializable]
 public class AssetAudio : Asset
 {
     public AudioClip Data

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 
+[System.Serializable]
 public class AssetSequence : Asset
 {
     public List<AssetTexture> Data = new List<AssetTexture>();

@@ -1,6 +1,7 @@
 using System.Xml;
 using UnityEngine;
 
+[System.Serializable]
 public class AssetTexture : Asset
 {
     public Texture2D Data

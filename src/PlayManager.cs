@@ -944,7 +944,7 @@ public class PlayManager : MonoBehaviour
         _new_page_scene.localScale = Vector3.one;
         _new_page_scene.anchoredPosition = Vector2.zero;
         _new_page_scene.sizeDelta = new Vector2(Episode.ScreenWidth, Episode.ScreenHeight);
-        if (Episode.TheScreenType == ScreenType.vertical)
+        if (Episode.TheScreenType == Episode.ScreenType.Vertical)
         {
             _new_page_scene.Rotate(new Vector3(0, 0, -90));
         }
