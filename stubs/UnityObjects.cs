@@ -10,6 +10,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    // Serializable so that a BinaryFormatter copy of a class holding an empty Object field works.
+    [Serializable]
     public class Object
     {
         internal bool destroyed;
