@@ -1,27 +1,10 @@
 using System.Xml;
 using UnityEngine;
 using Xunit;
+using static EpisodeModelTests;
 
 public class AnimationTests
 {
-    private static PageNode Page()
-    {
-        var page = new PageNode();
-        new Episode().AddChild(page, NodeLevel.page);
-        page.AddBreaker(5);
-        return page;
-    }
-
-    private static ActionNode Action(AssetNode asset, ActionType type, float start, float duration, EaseType ease)
-    {
-        var action = new ActionNode(type);
-        asset.AddChild(action);
-        action.Duration = duration;
-        action.Start = start;
-        action.EaseType = ease;
-        return action;
-    }
-
     private static (Asset asset, Vector3 position, Vector3 scale, Quaternion rotation, float alpha) At(AssetNodeImage image, float time)
     {
         Asset asset;
@@ -36,12 +19,12 @@ public class AnimationTests
     public void ActionsEaseFromThePreviousValueAndHoldTheirEndValue()
     {
         var image = new AssetNodeImage();
-        Page().AddChild(image);
-        Action(image, ActionType.scale, 0, 1, EaseType.inquad).ImageParams.Scale = new Vector3(2, 2, 1);
-        Action(image, ActionType.rotate, 0, 1, EaseType.outquad).ImageParams.RotateDegree = 90;
-        Action(image, ActionType.transparency, 0, 1, EaseType.linear).ImageParams.Transparency = 0;
-        Action(image, ActionType.transfer, 0, 1, EaseType.inoutquad).ImageParams.Position = new Vector3(100, 0, 0);
-        Action(image, ActionType.transfer, 1, 1, EaseType.linear).ImageParams.Position = new Vector3(100, 100, 0);
+        NewPage(new Episode(), 5).AddChild(image);
+        NewAction(image, ActionType.scale, 0, 1, EaseType.inquad).ImageParams.Scale = new Vector3(2, 2, 1);
+        NewAction(image, ActionType.rotate, 0, 1, EaseType.outquad).ImageParams.RotateDegree = 90;
+        NewAction(image, ActionType.transparency, 0, 1, EaseType.linear).ImageParams.Transparency = 0;
+        NewAction(image, ActionType.transfer, 0, 1, EaseType.inoutquad).ImageParams.Position = new Vector3(100, 0, 0);
+        NewAction(image, ActionType.transfer, 1, 1, EaseType.linear).ImageParams.Position = new Vector3(100, 100, 0);
 
         var during = At(image, 0.5f);
         Assert.Equal(1.25f, during.scale.x, 4);
@@ -59,14 +42,14 @@ public class AnimationTests
     [Fact]
     public void SequenceFramesFollowTheFpsAndLoopOrHoldTheLastFrame()
     {
-        PageNode page = Page();
+        PageNode page = NewPage(new Episode(), 5);
         var document = new XmlDocument();
         document.LoadXml("<importAssets><asset type='sequence' uniqueName='seq'><frame uniqueName='a' width='1' height='1' />"
             + "<frame uniqueName='b' width='1' height='1' /><frame uniqueName='c' width='1' height='1' /></asset></importAssets>");
         page.AssetResources.Load(document.DocumentElement);
         var sequence = new AssetNodeSequence { AssetTitle = "seq" };
         page.AddChild(sequence);
-        ActionNode action = Action(sequence, ActionType.sequence, 1, 1, EaseType.linear);
+        ActionNode action = NewAction(sequence, ActionType.sequence, 1, 1, EaseType.linear);
 
         Assert.Equal("a", At(sequence, 0.5f).asset.Title);
         Assert.Equal("c", At(sequence, 1.25f).asset.Title);

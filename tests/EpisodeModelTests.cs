@@ -25,7 +25,7 @@ public class EpisodeModelTests
         return episode;
     }
 
-    private static PageNode NewPage(Node episode, params float[] breakers)
+    internal static PageNode NewPage(Node episode, params float[] breakers)
     {
         var page = new PageNode();
         episode.AddChild(page, NodeLevel.page);
@@ -36,7 +36,7 @@ public class EpisodeModelTests
         return page;
     }
 
-    private static ActionNode NewAction(AssetNode asset, ActionType type, float start, float duration, EaseType ease = EaseType.linear)
+    internal static ActionNode NewAction(AssetNode asset, ActionType type, float start, float duration, EaseType ease = EaseType.linear)
     {
         var action = new ActionNode(type);
         asset.AddChild(action);
@@ -44,6 +44,17 @@ public class EpisodeModelTests
         action.Start = start;
         action.EaseType = ease;
         return action;
+    }
+
+    private static (PageNode first, PageNode second, AssetNodeImage asset, ActionNode action) Tree(Node episode)
+    {
+        PageNode first = NewPage(episode, 1);
+        PageNode second = NewPage(episode, 1);
+        var asset = new AssetNodeImage();
+        first.AddChild(asset);
+        var action = new ActionNode(ActionType.scale);
+        asset.AddChild(action);
+        return (first, second, asset, action);
     }
 
     [Fact]
@@ -183,13 +194,8 @@ public class EpisodeModelTests
     public void TreeEditingSetsLevelsMovesAndDeletesNodes()
     {
         var episode = new Episode();
-        PageNode first = NewPage(episode, 1);
-        PageNode second = NewPage(episode, 1);
+        var (first, second, asset, action) = Tree(episode);
         PageNode third = NewPage(episode, 1);
-        var asset = new AssetNodeImage();
-        first.AddChild(asset);
-        var action = new ActionNode(ActionType.scale);
-        asset.AddChild(action);
         Assert.Equal((NodeLevel.page, NodeLevel.asset, NodeLevel.action), (first.Level, asset.Level, action.Level));
         Assert.Equal(4, action.Depth);
         Assert.True(first.IsParentOf(action));
@@ -212,12 +218,7 @@ public class EpisodeModelTests
         var episode = new Episode();
         project.AddChild(episode);
         DataManage.Instance.Project = project;
-        PageNode first = NewPage(episode, 1);
-        PageNode second = NewPage(episode, 1);
-        var asset = new AssetNodeImage();
-        first.AddChild(asset);
-        var action = new ActionNode(ActionType.scale);
-        asset.AddChild(action);
+        var (first, second, asset, action) = Tree(episode);
 
         Assert.Same(first, DataManage.Instance.CurrentPage);
         DataObserver.Select(action);
