@@ -231,7 +231,7 @@ namespace UnityEngine
 
         public AudioClip GetAudioClip(bool threeD, bool stream)
         {
-            return AudioClip.Create(Path.GetFileName(_path), bytes.Length, 1, 44100, stream);
+            return new AudioClip { name = Path.GetFileName(_path) };
         }
     }
 
