@@ -82,6 +82,14 @@ public abstract class AssetNode : Node
         _asset_type = asset._asset_type;
         _is_visible = asset._is_visible;
     }
+    public override void SaveNodeData(XmlElement xmlnode, XmlDocument doc_)
+    {
+        base.SaveNodeData(xmlnode, doc_);
+        XmlNodeOperate.AddAttributeName(xmlnode,
+            new Attribute("uniqueName", AssetTitle),
+            new Attribute("type", _asset_type.ToString()),
+            new Attribute("isVisible", IsVisible.ToString()));
+    }
     public override void ReadNodeData(XmlElement xml_node)
     {
         base.ReadNodeData(xml_node);

@@ -86,6 +86,12 @@ public class AssetNodeImage : AssetNode
         property.Transparency = pNode.property.Transparency;                
 	}
     
+    public override void SaveNodeData(XmlElement xmlnode, XmlDocument doc_)
+	{
+        base.SaveNodeData(xmlnode, doc_);
+        new ImageActionParams { Property = property }.ActionParamsSave(xmlnode, doc_);
+    }
+
     public override void ReadNodeData(XmlElement xml_node)
 	{
         base.ReadNodeData(xml_node);

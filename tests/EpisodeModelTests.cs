@@ -244,21 +244,37 @@ public class EpisodeModelTests
     public void SavedNodesWriteWhatParsingReads()
     {
         var page = (PageNode)EpisodeFile().Children[0];
+        var image = (AssetNodeImage)page.Children[0];
+        var text = (AssetNodeText)page.Children[1];
+        image.Position = new Vector3(10, 20, 30);
+        image.Scale = new Vector3(2, 3, 4);
+        image.RotateAxis = new Vector3(1, 0, 0);
+        image.RotateDegree = 45;
+        image.Transparency = 0.5f;
+        text.IsVisible = false;
         var document = new XmlDocument();
-        XmlElement saved = document.CreateElement("action");
-        ((AssetNode)page.Children[0]).Actions[0].SaveNodeData(saved, document);
-        var asset = new AssetNodeImage();
-        page.AddChild(asset);
-        var action = new ActionNode();
-        asset.AddChild(action);
-        action.ReadNodeData(saved);
-        Assert.Equal((ActionType.transfer, 2f, EaseType.linear, new Vector3(100, 50, 0)), (action.Type, action.Duration, action.EaseType, action.ImageParams.Position));
+        XmlElement assets = document.CreateElement("assets");
+        foreach (AssetNode asset in new AssetNode[] { image, text })
+        {
+            XmlElement saved = XmlNodeOperate.CreateParamNode(assets, document, "asset");
+            asset.SaveNodeData(saved, document);
+            foreach (ActionNode action in asset.Actions)
+            {
+                action.SaveNodeData(XmlNodeOperate.CreateParamNode(XmlNodeOperate.CreateParamNode(saved, document, "actions"), document, "action"), document);
+            }
+        }
+        PageNode copy = NewPage(new Episode(), 1, 2);
+        XMLLoader.ParseRecursively(NodeLevel.asset, assets, copy);
+        var (image2, text2) = ((AssetNodeImage)copy.Children[0], (AssetNodeText)copy.Children[1]);
+        static object Placement(AssetNodeImage a) => (a.AssetType, a.AssetTitle, a.IsVisible, a.Position, a.Scale, a.RotateAxis, a.RotateDegree, a.Transparency);
+        Assert.Equal(Placement(image), Placement(image2));
+        Assert.Equal(Placement(text), Placement(text2));
+        Assert.Equal((text.Text, text.Width, text.TheFontStyle, text.Alignment, text.TheHorizontalOverflow, text.TheColor), (text2.Text, text2.Width, text2.TheFontStyle, text2.Alignment, text2.TheHorizontalOverflow, text2.TheColor));
+        ActionNode action2 = image2.Actions[0];
+        Assert.Equal((ActionType.transfer, 2f, EaseType.linear, new Vector3(100, 50, 0)), (action2.Type, action2.Duration, action2.EaseType, action2.ImageParams.Position));
 
-        XmlElement text = document.CreateElement("asset");
-        ((AssetNodeText)page.Children[1]).SaveNodeData(text, document);
-        Assert.Equal(("Hello", "Bold", "MiddleCenter"), (text.GetAttribute("text"), text.GetAttribute("fontStyle"), text.GetAttribute("alignment")));
-        XmlElement param = XmlNodeOperate.CreateParamNode(text, document, "Param", "scale", new Attribute("x", "1"), new Attribute("x", "2"));
-        Assert.Equal((text, "scale", "2"), (param.ParentNode, param.GetAttribute("attributeName"), param.GetAttribute("x")));
+        XmlElement param = XmlNodeOperate.CreateParamNode(assets, document, "Param", "scale", new Attribute("x", "1"), new Attribute("x", "2"));
+        Assert.Equal((assets, "scale", "2"), (param.ParentNode, param.GetAttribute("attributeName"), param.GetAttribute("x")));
     }
 
     [Fact]
