@@ -176,6 +176,7 @@ public class DataObserver
                         }
                         break;
                 }
+            }
                 _selection.AddRange(nodes);
                 foreach (var node in nodes)
                 {
@@ -184,7 +185,6 @@ public class DataObserver
                         _listener[node].OnSelect(true);
                     }
                 }
-            }
             if (OnSelect != null)
             {
                 OnSelect(nodes);

@@ -231,6 +231,14 @@ public class EpisodeModelTests
         Assert.Same(second, DataManage.Instance.CurrentPage);
         Assert.Same(first, DataManage.Instance.PreSelectPageNode);
         Assert.False(asset.IsSelected());
+        DataObserver.Select(first);
+        DataObserver.MultiSelect(second);
+        Assert.Equal(new Node[] { first, second }, DataObserver.Selection);
+        Assert.Same(second, DataManage.Instance.CurrentPage);
+        DataObserver.Select(first);
+        DataObserver.Select(asset);
+        DataObserver.MultiSelect(second);
+        Assert.Equal(new Node[] { first, second }, DataObserver.Selection);
 
         var modified = new List<Node>();
         DataObserver.Listener[asset].OnModify = modified.Add;
