@@ -2,6 +2,7 @@ using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 [Serializable]
 public partial class ActionNode: Node
@@ -270,12 +271,15 @@ public partial class ActionNode: Node
     {
         XmlNodeOperate.AddAttributeName(xmlnode,
             new Attribute("type", Type.ToString()),
-            new Attribute("start", Start.ToString()),
-            new Attribute("duration", Duration.ToString()),
+            new Attribute("start", Start.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("duration", Duration.ToString(CultureInfo.InvariantCulture)),
             new Attribute("easeType", EaseType.ToString())
             );
         ActionParams ap = GetActionObj(true);
-        ap.ActionParamsSave(xmlnode, doc_);
+        if (ap != null)
+        {
+            ap.ActionParamsSave(xmlnode, doc_);
+        }
     }
     /// <summary>
     /// 从xml中读取数据
@@ -290,7 +294,10 @@ public partial class ActionNode: Node
         EaseType = XmlDataParse.EaseTypeDataParaseValue(xml_node, "easeType");
 
         ActionParams ap = GetActionObj(false);
-        ap.ActionParamsRead(xml_node);
+        if (ap != null)
+        {
+            ap.ActionParamsRead(xml_node);
+        }
         _action_params = ap;
     }
 }
@@ -418,17 +425,17 @@ public class ImageActionParams : ActionParams
     public override void ActionParamsSave(XmlElement xmlnode, XmlDocument doc_)
     {
         XmlNodeOperate.AddAttributeName(xmlnode,
-            new Attribute("transferX", Position.x.ToString()),
-            new Attribute("transferY", Position.y.ToString()),
-            new Attribute("transferZ", Position.z.ToString()),
-            new Attribute("scaleX", Scale.x.ToString()),
-            new Attribute("scaleY", Scale.y.ToString()),
-            new Attribute("scaleZ", Scale.z.ToString()),
-            new Attribute("rotateAxisX", RotateAxis.x.ToString()),
-            new Attribute("rotateAxisY", RotateAxis.y.ToString()),
-            new Attribute("rotateAxisZ", RotateAxis.z.ToString()),
-            new Attribute("rotateDegree", RotateDegree.ToString()),
-            new Attribute("transparency", Transparency.ToString())
+            new Attribute("transferX", Position.x.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("transferY", Position.y.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("transferZ", Position.z.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("scaleX", Scale.x.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("scaleY", Scale.y.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("scaleZ", Scale.z.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("rotateAxisX", RotateAxis.x.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("rotateAxisY", RotateAxis.y.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("rotateAxisZ", RotateAxis.z.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("rotateDegree", RotateDegree.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("transparency", Transparency.ToString(CultureInfo.InvariantCulture))
             );
     }
     public override void ActionParamsRead(XmlElement xml_node)
@@ -490,7 +497,7 @@ public class SequenceActionParams : ActionParams
     {
         XmlNodeOperate.AddAttributeName(xmlnode,
             new Attribute("loop", Loop.ToString().ToLower()),
-            new Attribute("fps", FPS.ToString())
+            new Attribute("fps", FPS.ToString(CultureInfo.InvariantCulture))
             );
     }
     public override void ActionParamsRead(XmlElement xml_node)
@@ -560,8 +567,8 @@ public class AudioActionParams: ActionParams
     {
         XmlNodeOperate.AddAttributeName(xmlnode,
             new Attribute("audioType", AudioType.ToString()),
-            new Attribute("volume", Volumn.ToString()),
-            new Attribute("startTime", StartTime.ToString())
+            new Attribute("volume", Volumn.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("startTime", StartTime.ToString(CultureInfo.InvariantCulture))
             );
     }
     public override void ActionParamsRead(XmlElement xml_node)

@@ -151,7 +151,7 @@ public class AssetLoader
 			texture = AssetLoader._TextureBlank;
 			Debug.LogError("load image error: " + ex);
 		}
-		www = null;
+		www.Dispose();
 		callback.Invoke(texture);
 	}
 

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -119,8 +120,8 @@ public class AssetNodeText : AssetNodeImage
         XmlElement node_element = xmlnode;
         Attribute[] attri1s = new Attribute[]
         {
-            new Attribute("width",Width.ToString()),
-            new Attribute("height",Height.ToString()),
+            new Attribute("width",Width.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("height",Height.ToString(CultureInfo.InvariantCulture)),
             new Attribute("text",Text),
             new Attribute("font",Font),
             new Attribute("fontStyle",TheFontStyle.ToString()),
@@ -130,10 +131,10 @@ public class AssetNodeText : AssetNodeImage
             new Attribute("alignment",Alignment.ToString()),
             new Attribute("horizontalOverflow",TheHorizontalOverflow.ToString()),
             new Attribute("verticalOverflow",TheVerticalOverflow.ToString()),
-            new Attribute("colorR",TheColor.r.ToString()),
-            new Attribute("colorG",TheColor.g.ToString()),
-            new Attribute("colorB",TheColor.b.ToString()),
-            new Attribute("colorA",TheColor.a.ToString())
+            new Attribute("colorR",TheColor.r.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("colorG",TheColor.g.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("colorB",TheColor.b.ToString(CultureInfo.InvariantCulture)),
+            new Attribute("colorA",TheColor.a.ToString(CultureInfo.InvariantCulture))
         };
 
         XmlNodeOperate.AddAttributeName(node_element, attri1s);

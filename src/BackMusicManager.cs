@@ -141,10 +141,13 @@ public class BackMusicManager
             {
                 if (pageIndex <= actionParams.StartPageNum)
                 {
+                    if (pageIndex == actionParams.StartPageNum)
+                    {
+                        actionParams.StartBreakerNum = 0;
+                        actionParams.EndBreakerNum = 0;
+                    }
                     actionParams.StartPageNum -= 1;
-                    actionParams.StartBreakerNum = 0;
                     actionParams.EndPageNum -= 1;
-                    actionParams.EndBreakerNum = 0;
                 }
                 else
                 {
@@ -162,9 +165,7 @@ public class BackMusicManager
                 else if (pageIndex < actionParams.StartPageNum)
                 {
                     actionParams.StartPageNum -= 1;
-                    actionParams.StartBreakerNum = 0;
                     actionParams.EndPageNum -= 1;
-                    actionParams.EndBreakerNum = 0;
                 }
                 else
                 {
@@ -223,7 +224,7 @@ public class BackMusicManager
                 }
                 else if (pageIndex == actionParams.EndPageNum)
                 {
-                    if (sceneIndex < actionParams.EndBreakerNum)
+                    if (sceneIndex <= actionParams.EndBreakerNum)
                     {
                         actionParams.EndBreakerNum += 1;
                     }
@@ -252,9 +253,7 @@ public class BackMusicManager
                 if (pageIndex <= actionParams.StartPageNum)
                 {
                     actionParams.StartPageNum += 1;
-                    actionParams.StartBreakerNum = 0;
                     actionParams.EndPageNum += 1;
-                    actionParams.EndBreakerNum = 0;
                 }
                 else
                 {
@@ -267,9 +266,10 @@ public class BackMusicManager
                 if (pageIndex <= actionParams.StartPageNum)
                 {
                     actionParams.StartPageNum += 1;
-                    actionParams.StartBreakerNum = 0;
-                    actionParams.EndPageNum += 1;
-                    actionParams.EndBreakerNum = 0;
+                    if (actionParams.EndPageNum > -1)
+                    {
+                        actionParams.EndPageNum += 1;
+                    }
                 }
                 else if ((pageIndex > actionParams.StartPageNum) && (pageIndex <= actionParams.EndPageNum))
                 {

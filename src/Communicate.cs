@@ -92,7 +92,10 @@ public class Communicate : MonoBehaviour
         // Parsing happens at once, but execution waits for Update, so PlayManager is only called
         // from the frame loop.
         RequestData requestData = JsonParseRequest(request);
-        nativeRequestPlayerQueue.Enqueue(requestData);//放到请求队列，放在update()中处理
+        if (requestData != null)
+        {
+            nativeRequestPlayerQueue.Enqueue(requestData);//放到请求队列，放在update()中处理
+        }
     }
  
     
@@ -105,6 +108,10 @@ public class Communicate : MonoBehaviour
     {
         UnityEngine.Debug.Log("NativeResponse:\treceive data  : " + response);
         Response responseData = JsonParseResponse(response);
+        if (responseData == null)
+        {
+            return;
+        }
         if (!playerRequestNativeList.ContainsKey(responseData.id))
         {
             UnityEngine.Debug.Log("request data not found of response, id:" + responseData.id);

@@ -221,7 +221,7 @@ public class Node : IComparable<Node>
         {
             Node node1 = ObjectCopier.DeepClone<Node>(node);
             node1.Init();
-            this.AddChild(node1);
+            this.AddChild(node1, node.Level);
             node1.DeepCloneChildren(node);
         }
     }

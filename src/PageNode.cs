@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Xml;
 
 using System.Linq;
@@ -106,7 +107,7 @@ public class PageNode : Node
 
     public override void AddChild(Node child, NodeLevel theLevel = NodeLevel.max)
     {
-        base.AddChild(child);
+        base.AddChild(child, theLevel);
         DataObserver.Rehierarchy(this);
     }
 
@@ -237,7 +238,7 @@ public class PageNode : Node
     {
         base.BackFromBackUpData(node);
         var info = node as PageNode;
-        breakers = info.breakers;
+        breakers = new List<float>(info.breakers);
         _scene_total = info._scene_total;
         _screen_shot_pt = info._screen_shot_pt;
         BackgroundColor = info.BackgroundColor;
@@ -287,9 +288,9 @@ public class PageNode : Node
             foreach (XmlElement item in breakersNode)
             {
                 string timeStr = XmlDataParse.StringDataParaseValue(item, "point");
-                if (float.Parse(timeStr) > 0)
+                if (float.Parse(timeStr, CultureInfo.InvariantCulture) > 0)
                 {
-                    breakers.Add(float.Parse(timeStr));
+                    breakers.Add(float.Parse(timeStr, CultureInfo.InvariantCulture));
                 }
             }
         }

@@ -268,7 +268,7 @@ public class PlayManager : MonoBehaviour
 
         if (_RevertNewPage())
         {
-            StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
+            _co_load = StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
             {
                 _InstantiateAssets(request_data);
 
@@ -382,7 +382,6 @@ public class PlayManager : MonoBehaviour
 
     private void _PageResourceReady(RequestData request_data)
     {
-        IsResourceReady = true;
         CheckPageResourceParam ret_check_page = request_data.param as CheckPageResourceParam;
         // 切页
         RequestData requestData = new RequestData(request_data.id, request_data.method,
@@ -400,7 +399,7 @@ public class PlayManager : MonoBehaviour
 
         if (_RevertNewPage())
         {
-            StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
+            _co_load = StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
              {
                  _InstantiateAssets(request_data);
 
@@ -534,7 +533,7 @@ public class PlayManager : MonoBehaviour
     {
         if (IsResourceReady == false && state == PlayState.Playing)
         {
-            Communicate.SendResponse(request_data.id, request_data.method, Code.Succeed, Error.NotError, "next: resource is not ready");
+            Communicate.SendResponse(request_data.id, request_data.method, Code.Failed, Error.AssetsError, "next: resource is not ready");
             return;
         }
 
@@ -580,7 +579,7 @@ public class PlayManager : MonoBehaviour
 
         if (_RevertNewPage())
         {
-            StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
+            _co_load = StartCoroutine(_CoLoadPageResource(AssetLoader.AssetsPath, () =>
             {
                 _InstantiateAssets(request_data);
 
@@ -646,7 +645,7 @@ public class PlayManager : MonoBehaviour
 
     private void _SwitchPage(RequestData request_data)
     {
-        StartCoroutine(_ScreenShot(() =>
+        _co_screen_shot = StartCoroutine(_ScreenShot(() =>
         {
             _GetCurrentPage(request_data);
             _GetCurrentPageNeedAssetsWithReload(request_data);
@@ -789,9 +788,10 @@ public class PlayManager : MonoBehaviour
         {
             tempStr = param.src;
         }
-        StartCoroutine(_CoLoadPageResource(tempStr, () =>
+        _co_load = StartCoroutine(_CoLoadPageResource(tempStr, () =>
         {
             _InstantiateAssets(request_data);
+            IsResourceReady = true;
             if (isSwitchPageNeedPause == true)
             {
                 Assetsplay_state = PlayState.Paused;
@@ -1156,9 +1156,18 @@ public class PlayManager : MonoBehaviour
         callback();
     }
 
+    private Coroutine _co_load;
+    private Coroutine _co_screen_shot;
+
     private void StopCurCoroutines()
     {
-        StopCoroutine("_CoLoad");
-        StopCoroutine("_ScreenShot");
+        if (_co_load != null)
+        {
+            StopCoroutine(_co_load);
+        }
+        if (_co_screen_shot != null)
+        {
+            StopCoroutine(_co_screen_shot);
+        }
     }
 }

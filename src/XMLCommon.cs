@@ -1,8 +1,9 @@
 /*
  * Names the files, roots and nodes of the project list, episode list and episode XML, and opens
- * those files, creating any that cannot be loaded.
+ * those files, creating any that is missing.
  */
 using System;
+using System.IO;
 using System.Xml;
 using UnityEngine;
 
@@ -64,10 +65,10 @@ public class XMLCommon
 			xmlDocument = new XmlDocument();
 			xmlDocument.Load(xmlDirectory);
 		}
-		catch (Exception)
+		catch (FileNotFoundException)
 		{
-			// Any load exception, for a missing file or an unparsable one, ends here, so an
-			// unreadable file is replaced on disk by an empty document with the given root.
+			// Only a missing file is created, as an empty document with the given root; an
+			// unparsable or unreadable one keeps its data and the exception reaches the caller.
 			xmlDocument = XMLCommon.CreateXml(xmlDirectory, rootName);
 		}
 		return xmlDocument;

@@ -5,6 +5,7 @@
  * exceptions reach the caller.
  */
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -13,8 +14,8 @@ public class XmlDataParse
 	public static float FloatDataParaseValue(XmlElement xml_param, string AttributeName)
 	{
 		// A missing attribute reads as an empty string, which float.Parse rejects; the decimal
-		// separator follows the current culture.
-		return float.Parse(xml_param.GetAttribute(AttributeName));
+		// separator is a dot, whatever the current culture.
+		return float.Parse(xml_param.GetAttribute(AttributeName), CultureInfo.InvariantCulture);
 	}
 
 	public static int IntDataParaseValue(XmlElement xml_param, string AttributeName)
@@ -49,7 +50,7 @@ public class XmlDataParse
 
 	public static Vector3 Vct3DataParaseValue(XmlElement xml_param)
 	{
-		return new Vector3(float.Parse(xml_param.GetAttribute("x")), float.Parse(xml_param.GetAttribute("y")), float.Parse(xml_param.GetAttribute("z")));
+		return new Vector3(float.Parse(xml_param.GetAttribute("x"), CultureInfo.InvariantCulture), float.Parse(xml_param.GetAttribute("y"), CultureInfo.InvariantCulture), float.Parse(xml_param.GetAttribute("z"), CultureInfo.InvariantCulture));
 	}
 
 	public static bool BoolDataParaseValue(XmlElement xml_param, string AttributeName)

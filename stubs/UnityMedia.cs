@@ -233,6 +233,11 @@ namespace UnityEngine
         {
             return new AudioClip { name = Path.GetFileName(_path) };
         }
+
+        public void Dispose()
+        {
+            bytes = null;
+        }
     }
 
     public class AndroidJavaClass : IDisposable

@@ -326,6 +326,12 @@ namespace UnityEngine
             coroutines.RemoveAll(var => var.done);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
+            coroutines.Remove(routine);
+        }
+
         private Coroutine Run(Coroutine coroutine)
         {
             coroutines.Add(coroutine);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -7,8 +8,21 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class EpisodeModelTests
+public class EpisodeModelTests : System.IDisposable
 {
+    private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
+
+    // Episode files use a dot for decimals: the model tests run where the culture writes a comma.
+    public EpisodeModelTests()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+    }
+
+    public void Dispose()
+    {
+        CultureInfo.CurrentCulture = _culture;
+    }
+
     private const string Image = "transferX='0' transferY='0' transferZ='0' scaleX='1' scaleY='1' scaleZ='1' rotateAxisX='0' rotateAxisY='0' rotateAxisZ='1' rotateDegree='0' transparency='1'";
 
     private static XmlElement Xml(string text)
@@ -75,7 +89,7 @@ public class EpisodeModelTests
     [Fact]
     public void ParseReadsNestedAssetsEachActionsParametersAndBackgroundMusic()
     {
-        XmlElement root = Xml("<episode><pages><page index='1' screenShotPoint='0.8'><breakers><breaker point='3' /></breakers><assets>"
+        XmlElement root = Xml("<episode><pages><page index='1' screenShotPoint='0.8'><breakers><breaker point='0.5' /><breaker point='3' /></breakers><assets>"
             + "<asset type='sequence' uniqueName='seq' isVisible='false' " + Image + "><asset type='image' uniqueName='inner' " + Image + " /><actions>"
             + "<action type='sequence' start='0' duration='1' easeType='inquad' loop='false' fps='12' />"
             + "<action type='flipin' start='1' duration='0.5' easeType='linear' />"
@@ -101,7 +115,7 @@ public class EpisodeModelTests
         Assert.Equal((ActionType.transparency, 0.5f), (sequence.Actions[5].Type, sequence.Actions[5].ImageParams.Transparency));
         AudioActionParams audio = ((AssetNode)page.Children[1]).Actions[0].AudioParams;
         Assert.Equal((AudioType.dialogue, 0.5f, 0.25f), (audio.AudioType, audio.Volumn, audio.StartTime));
-        Assert.Equal(3.5f, page.GetEndTime());
+        Assert.Equal(new[] { 0.5f, 3.5f }, page.Breakers);
 
         var musics = new Node();
         XMLLoader.ParseRecursively(NodeLevel.backMusic, root["backMusics"], musics);
@@ -155,13 +169,20 @@ public class EpisodeModelTests
         second.DelBreaker(0);
         Assert.Equal(0, range.EndBreakerNum);
         second.AddBreaker(0.5f);
-        Assert.Equal(0, range.EndBreakerNum);
+        Assert.Equal(1, range.EndBreakerNum);
         BackMusicManager.Instance.PageAdded(0);
-        Assert.Equal((1, 0, 2, 0), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
+        Assert.Equal((1, 2, 2, 1), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
         BackMusicManager.Instance.PageDeleted(2);
-        Assert.Equal((1, 0, 1, 0), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
+        Assert.Equal((1, 2, 1, 0), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
         BackMusicManager.Instance.PageIndexChanged(0, 2);
-        Assert.Equal((0, 0, 0, 0), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
+        Assert.Equal((0, 2, 0, 0), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum, range.EndBreakerNum));
+
+        // An open-ended range (end page -1) keeps its end when pages move before its start.
+        range.EndPageNum = -1;
+        BackMusicManager.Instance.PageAdded(0);
+        Assert.Equal((1, 2, -1), (range.StartPageNum, range.StartBreakerNum, range.EndPageNum));
+        BackMusicManager.Instance.PageDeleted(0);
+        Assert.Equal((0, 2), (range.StartPageNum, range.StartBreakerNum));
         BackMusicManager.Instance.Clear();
     }
 
@@ -188,6 +209,7 @@ public class EpisodeModelTests
         var asset = (AssetNodeImage)page.Children[0].DeepCloneNode();
         Assert.Null(asset.Parent);
         Assert.Equal(ActionType.transfer, asset.Actions.Single().Type);
+        Assert.Equal(new[] { NodeLevel.page, NodeLevel.page }, page.Parent.DeepCloneNode().Children.Select(var => var.Level));
     }
 
     [Fact]
@@ -260,15 +282,17 @@ public class EpisodeModelTests
         image.RotateDegree = 45;
         image.Transparency = 0.5f;
         text.IsVisible = false;
+        NewAction(image, ActionType.fadein, 2, 0.5f);
         var document = new XmlDocument();
         XmlElement assets = document.CreateElement("assets");
         foreach (AssetNode asset in new AssetNode[] { image, text })
         {
             XmlElement saved = XmlNodeOperate.CreateParamNode(assets, document, "asset");
             asset.SaveNodeData(saved, document);
+            XmlElement actions = XmlNodeOperate.CreateParamNode(saved, document, "actions");
             foreach (ActionNode action in asset.Actions)
             {
-                action.SaveNodeData(XmlNodeOperate.CreateParamNode(XmlNodeOperate.CreateParamNode(saved, document, "actions"), document, "action"), document);
+                action.SaveNodeData(XmlNodeOperate.CreateParamNode(actions, document, "action"), document);
             }
         }
         PageNode copy = NewPage(new Episode(), 1, 2);
@@ -280,13 +304,14 @@ public class EpisodeModelTests
         Assert.Equal((text.Text, text.Width, text.TheFontStyle, text.Alignment, text.TheHorizontalOverflow, text.TheColor), (text2.Text, text2.Width, text2.TheFontStyle, text2.Alignment, text2.TheHorizontalOverflow, text2.TheColor));
         ActionNode action2 = image2.Actions[0];
         Assert.Equal((ActionType.transfer, 2f, EaseType.linear, new Vector3(100, 50, 0)), (action2.Type, action2.Duration, action2.EaseType, action2.ImageParams.Position));
+        Assert.Equal((ActionType.fadein, 2f, 0.5f), (image2.Actions[1].Type, image2.Actions[1].Start, image2.Actions[1].Duration));
 
         XmlElement param = XmlNodeOperate.CreateParamNode(assets, document, "Param", "scale", new Attribute("x", "1"), new Attribute("x", "2"));
         Assert.Equal((assets, "scale", "2"), (param.ParentNode, param.GetAttribute("attributeName"), param.GetAttribute("x")));
     }
 
     [Fact]
-    public void GetXmlReadsAFileAndCreatesAMissingOrBrokenOne()
+    public void GetXmlReadsAFileAndCreatesAMissingOneButKeepsABrokenOne()
     {
         string path = Path.Combine(Path.GetTempPath(), "list-" + System.Guid.NewGuid().ToString("N") + ".xml");
         XmlDocument created = XMLCommon.GetXml(path, XMLCommon.EpisodeListXMLRootName);
@@ -296,7 +321,8 @@ public class EpisodeModelTests
         Assert.Equal(1, XMLCommon.GetXml(path, "Other").DocumentElement.ChildNodes.Count);
 
         File.WriteAllText(path, "<broken");
-        Assert.Equal("Other", XMLCommon.GetXml(path, "Other").DocumentElement.Name);
+        Assert.Throws<XmlException>(() => XMLCommon.GetXml(path, "Other"));
+        Assert.Equal("<broken", File.ReadAllText(path));
         File.Delete(path);
     }
 

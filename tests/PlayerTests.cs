@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -48,6 +49,8 @@ public class PlayerTests
             scene.Control("pause");
             scene.Frames(3);
             Assert.Equal(new object[] { "read episode xml succeed", "wait" }, scene.Results());
+            scene.Communicate.InvokeNative("play");
+            Assert.Empty((Queue<RequestData>)typeof(Communicate).GetField("nativeRequestPlayerQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
         }
     }
 
@@ -85,11 +88,18 @@ public class PlayerTests
         using (var scene = new PlayerScene())
         {
             scene.Started();
+            player.PlayerUtility.AnswerPageReady = false;
             scene.Control("breakend");
             scene.Frames(2);
             scene.Control("next");
             scene.Seconds(1.5f);
-            Assert.Equal(2L, Param(scene.Requests(RequestMethod.CheckPageResource).Single(), "page"));
+            Dictionary<string, object> ready = scene.Requests(RequestMethod.CheckPageResource).Single();
+            Assert.Equal(2L, Param(ready, "page"));
+            // A next that comes with the host's answer, before the page's assets are built, is refused.
+            player.PlayerUtility.Answers.Enqueue(Answer((string)ready["id"], 1));
+            scene.Control("next");
+            scene.Frames(10);
+            Assert.Equal("next: resource is not ready", scene.Results().Last());
             Assert.Equal("Paused", scene.States().Last());
             Assert.Empty(scene.Pages());
 
@@ -243,9 +253,18 @@ public class PlayerTests
         using (var scene = new PlayerScene())
         {
             scene.Started();
+            player.PlayerUtility.AnswerPageReady = false;
+            scene.Control("breakend");
+            scene.Frames(2);
+            scene.Control("next");
+            scene.Seconds(1.5f);
+            // A close that comes with the host's answer stops the page switch that the answer starts.
+            player.PlayerUtility.Answers.Enqueue(Answer((string)scene.Requests(RequestMethod.CheckPageResource).Single()["id"], 1));
+            scene.Clear();
             scene.Control("close");
             scene.Frames(3);
             Assert.Equal(new object[] { "Close play" }, scene.Results());
+            Assert.Null(scene.Get<Texture2D>("screenShotTexture"));
             Assert.Null(scene.Manager.Episode);
             Assert.Null(scene.Get<RectTransform>("_cur_page_scene"));
             Assert.Empty(BackMusiceHandler.BackMusicSourceObjs);
