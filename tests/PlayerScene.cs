@@ -95,6 +95,17 @@ public sealed class PlayerScene : IDisposable
         Clear();
     }
 
+    /// <summary>Plays on to page 1's last breaker and returns the is_page_ready request, left unanswered.</summary>
+    public Dictionary<string, object> ToPageEndUnanswered()
+    {
+        player.PlayerUtility.AnswerPageReady = false;
+        Control("breakend");
+        Frames(2);
+        Control("next");
+        Seconds(1.5f);
+        return Requests(RequestMethod.CheckPageResource).Single();
+    }
+
     public void Clear()
     {
         player.PlayerUtility.Requests.Clear();

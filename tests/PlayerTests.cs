@@ -88,12 +88,7 @@ public class PlayerTests
         using (var scene = new PlayerScene())
         {
             scene.Started();
-            player.PlayerUtility.AnswerPageReady = false;
-            scene.Control("breakend");
-            scene.Frames(2);
-            scene.Control("next");
-            scene.Seconds(1.5f);
-            Dictionary<string, object> ready = scene.Requests(RequestMethod.CheckPageResource).Single();
+            Dictionary<string, object> ready = scene.ToPageEndUnanswered();
             Assert.Equal(2L, Param(ready, "page"));
             // A next that comes with the host's answer, before the page's assets are built, is refused.
             player.PlayerUtility.Answers.Enqueue(Answer((string)ready["id"], 1));
@@ -253,13 +248,9 @@ public class PlayerTests
         using (var scene = new PlayerScene())
         {
             scene.Started();
-            player.PlayerUtility.AnswerPageReady = false;
-            scene.Control("breakend");
-            scene.Frames(2);
-            scene.Control("next");
-            scene.Seconds(1.5f);
+            Dictionary<string, object> ready = scene.ToPageEndUnanswered();
             // A close that comes with the host's answer stops the page switch that the answer starts.
-            player.PlayerUtility.Answers.Enqueue(Answer((string)scene.Requests(RequestMethod.CheckPageResource).Single()["id"], 1));
+            player.PlayerUtility.Answers.Enqueue(Answer((string)ready["id"], 1));
             scene.Clear();
             scene.Control("close");
             scene.Frames(3);
