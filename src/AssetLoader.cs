@@ -78,31 +78,31 @@ public class AssetLoader
 		// anything else RGB24), bytes 1-4 give the width and bytes 5-8 the height. The remaining
 		// bytes are uploaded raw, so their length must fit that format and size.
 		Texture2D texture2D = new Texture2D(BitConverter.ToInt32(buffer, 1), BitConverter.ToInt32(buffer, 5), buffer[0] == 2 ? TextureFormat.PVRTC_RGBA4 : buffer[0] == 1 ? TextureFormat.ARGB32 : TextureFormat.RGB24, false, true);
-		byte[] array = new byte[buffer.Length - 9];
-		Buffer.BlockCopy(buffer, 9, array, 0, array.Length);
-		texture2D.LoadRawTextureData(array);
+		byte[] pixels = new byte[buffer.Length - 9];
+		Buffer.BlockCopy(buffer, 9, pixels, 0, pixels.Length);
+		texture2D.LoadRawTextureData(pixels);
 		texture2D.Apply();
 		return texture2D;
 	}
 
 	private static Texture2D _LoadPVRTC_V2(byte[] buffer)
 	{
-		ushort num = BitConverter.ToUInt16(buffer, 0);
+		ushort marker = BitConverter.ToUInt16(buffer, 0);
 		// Two marker values in the first two bytes send the buffer to the bitmap decoder instead.
-		if (num == 20617 || num == 55551)
+		if (marker == 20617 || marker == 55551)
 		{
 			return AssetLoader._LoadBitmap(buffer);
 		}
-		int num2 = BitConverter.ToInt32(buffer, 24);
-		int num3 = BitConverter.ToInt32(buffer, 28);
-		Texture2D texture2D = new Texture2D(num3, num2, TextureFormat.PVRTC_RGBA4, false, true);
-		int num4 = BitConverter.ToInt32(buffer, 48);
+		int height = BitConverter.ToInt32(buffer, 24);
+		int width = BitConverter.ToInt32(buffer, 28);
+		Texture2D texture2D = new Texture2D(width, height, TextureFormat.PVRTC_RGBA4, false, true);
+		int metadataLength = BitConverter.ToInt32(buffer, 48);
 		// Height is read at offset 24, width at 28 and a metadata length at 48, and pixels start
 		// after that metadata; for example, a length of 0 puts them at byte 52.
-		int num5 = 52 + num4;
-		byte[] array = new byte[buffer.Length - num5];
-		Buffer.BlockCopy(buffer, num5, array, 0, array.Length);
-		texture2D.LoadRawTextureData(array);
+		int pixelsStart = 52 + metadataLength;
+		byte[] pixels = new byte[buffer.Length - pixelsStart];
+		Buffer.BlockCopy(buffer, pixelsStart, pixels, 0, pixels.Length);
+		texture2D.LoadRawTextureData(pixels);
 		texture2D.Apply();
 		return texture2D;
 	}
@@ -111,9 +111,7 @@ public class AssetLoader
 	{
 		string url = AssetLoader.SpritePath + file_name;
 
-		bool fileExist = true;
-
-		fileExist = File.Exists(url);
+		bool fileExist = File.Exists(url);
 
 		WWW www = null;
 		if (fileExist) {
@@ -158,8 +156,7 @@ public class AssetLoader
 	public static IEnumerator CoLoadAudio(string file_name,Action<AudioClip> callback)
 	{
 		string url = AudioPath + file_name;
-		bool fileExist = true;
-		fileExist = File.Exists(url);
+		bool fileExist = File.Exists(url);
 		WWW www = null;
 		if(fileExist){
 			www = new WWW("file://" + url);
