@@ -109,7 +109,7 @@ public partial class ActionNode: Node
             float Tmin = (Parent as AssetNode).ActionStartTimeLimitMin(this);
             float Tmax = (Parent as AssetNode).ActionStartTimeLimitMax(this);
             value = Mathf.Clamp(value, Tmin, Tmax) + 0.025f;
-            float value_ = Mathf.Round((value - (value % (float)MIN_TIMESCALE)) * 100) / 100;
+            float value_ = Mathf.Round((value - (value % MIN_TIMESCALE)) * 100) / 100;
       
             if (_start == value_)
             {
@@ -151,7 +151,7 @@ public partial class ActionNode: Node
         {
             float Tmax =(Parent as AssetNode).ActionDurationLimitMax(this);
             value = Mathf.Clamp(value, MIN_TIMESCALE, Tmax) + 0.025f;
-            float value_ = Mathf.Round((value - (value %(float) MIN_TIMESCALE)) * 100) / 100;
+            float value_ = Mathf.Round((value - (value % MIN_TIMESCALE)) * 100) / 100;
          
             if (_duration == value_)
             {

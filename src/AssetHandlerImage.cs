@@ -16,7 +16,7 @@ public class AssetHandlerImage : AssetHandler
     {
         set
         {
-            _Image.texture = (Texture)value.Data;
+            _Image.texture = value.Data;
             _Image.rectTransform.sizeDelta = value.Resolution;
         }
     }

@@ -39,7 +39,7 @@ public class AssetHandlerText : AssetHandler
         TheText.text = DataText.Text;
         TheText.fontStyle = DataText.TheFontStyle;
         TheText.fontSize = DataText.FontSize;
-        TheText.lineSpacing = (float)DataText.LineSpace;
+        TheText.lineSpacing = DataText.LineSpace;
         TheText.supportRichText = DataText.AllowRichText;
         TheText.alignment = DataText.Alignment;
         TheText.horizontalOverflow = DataText.TheHorizontalOverflow;

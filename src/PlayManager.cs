@@ -759,7 +759,7 @@ public class PlayManager : MonoBehaviour
             go.transform.SetAsLastSibling();
             ((RectTransform)go.transform).anchoredPosition = Vector2.zero;
             go.transform.localScale = Vector3.one;
-            ((RectTransform)go.transform).sizeDelta = new Vector2(750, Screen.height / (float)((float)Screen.width / 750.0f));
+            ((RectTransform)go.transform).sizeDelta = new Vector2(750, Screen.height / (Screen.width / 750.0f));
             var img = go.AddComponent<RawImage>();
             img.texture = screenShotTexture;
             
