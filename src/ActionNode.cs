@@ -197,15 +197,15 @@ public partial class ActionNode: Node
     {
         get
         {
-            List<ActionType> Li = new List<ActionType>();
+            List<ActionType> types = new List<ActionType>();
             foreach (var action in (Parent as AssetNode).Actions)
             {
                 if (action.Type == Type)
                     break;
-                if(Li.IndexOf(action.Type) == -1)
-                    Li.Add(action.Type);
+                if(types.IndexOf(action.Type) == -1)
+                    types.Add(action.Type);
             }
-            return Li.Count;
+            return types.Count;
         }
     }
     /// <summary>

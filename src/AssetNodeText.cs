@@ -117,8 +117,7 @@ public class AssetNodeText : AssetNodeImage
     {
         base.SaveNodeData(xmlnode, doc_);
 
-        XmlElement node_element = xmlnode;
-        Attribute[] attri1s = new Attribute[]
+        Attribute[] attributes = new Attribute[]
         {
             new Attribute("width",Width.ToString(CultureInfo.InvariantCulture)),
             new Attribute("height",Height.ToString(CultureInfo.InvariantCulture)),
@@ -137,7 +136,7 @@ public class AssetNodeText : AssetNodeImage
             new Attribute("colorA",TheColor.a.ToString(CultureInfo.InvariantCulture))
         };
 
-        XmlNodeOperate.AddAttributeName(node_element, attri1s);
+        XmlNodeOperate.AddAttributeName(xmlnode, attributes);
     }
 
     public override void ReadNodeData(XmlElement xml_node)

@@ -25,7 +25,7 @@ public class Communicate : MonoBehaviour
     /// Used in the config folder name; with its default of 0, Play targets dataPath +
     /// "/../Config0/".
     /// </summary>
-    private int num;
+    private int configNumber;
     /// <summary>
     /// Filled together with responseCallBacks in SendRequest and emptied together in
     /// NativeResponse, so a key in one table is expected in the other.
@@ -52,7 +52,7 @@ public class Communicate : MonoBehaviour
     {
         string request = string.Empty;
         string workpath = Application.dataPath;
-        string path = workpath + "/../Config" + num + "/";
+        string path = workpath + "/../Config" + configNumber + "/";
 
         request = "{\"id\":\"1\",\"method\":\"play\",\"param\":{\"animation\":true,\"cell\":0,\"ep\":\"diyiji\",\"page\":1,\"src\":\"" + path + "\"}}";
   
@@ -78,7 +78,7 @@ public class Communicate : MonoBehaviour
         string request = string.Empty;
 
         string workpath = Application.dataPath;
-        string path = workpath + "/../Config" + num + "/";
+        string path = workpath + "/../Config" + configNumber + "/";
 
         request = "{\"id\":\"1\",\"method\":\"play\",\"param\":{\"animation\":true,\"cell\":0,\"ep\":\"diyiji\",\"page\":" + text + ",\"src\":\"" + path + "\"}}";
 
@@ -191,10 +191,10 @@ public class Communicate : MonoBehaviour
             // Convert.ToInt64 accepts either the integer or the floating value MiniJSON may
             // produce; for example, page 3 becomes long 3, then string "3", then int 3 for the
             // constructor.
-            string p = Convert.ToInt64(param_dictionary["page"]).ToString();
-            string c = Convert.ToInt64(param_dictionary["cell"]).ToString();
+            string page = Convert.ToInt64(param_dictionary["page"]).ToString();
+            string cell = Convert.ToInt64(param_dictionary["cell"]).ToString();
 
-            PlayParam play_param = new PlayParam((bool)param_dictionary["animation"], Int32.Parse(c), param_dictionary["ep"] as string, Int32.Parse(p), param_dictionary["src"] as string);
+            PlayParam play_param = new PlayParam((bool)param_dictionary["animation"], Int32.Parse(cell), param_dictionary["ep"] as string, Int32.Parse(page), param_dictionary["src"] as string);
             return play_param;
         }
         catch (Exception e)

@@ -66,14 +66,14 @@ public class Episode : Node
     {
         base.ReadNodeData(xml_node);
 
-        string abc = XmlDataParse.StringDataParaseValue(xml_node, "theScreenType");
-        if (string.Empty == abc)
+        string screenType = XmlDataParse.StringDataParaseValue(xml_node, "theScreenType");
+        if (string.Empty == screenType)
         {
             TheScreenType = ScreenType.Vertical;
         }
         else
         {
-            TheScreenType = (ScreenType)Enum.Parse(typeof(ScreenType), abc);
+            TheScreenType = (ScreenType)Enum.Parse(typeof(ScreenType), screenType);
         }
     }
 }

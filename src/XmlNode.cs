@@ -27,37 +27,36 @@ public class XMLNode : Hashtable
 	{
 		// A segment after a list is an index: "pages>0>title" takes the list under pages, then its
 		// first node, then that node's title. A missing key gives null.
-		string[] array = path.Split(new char[]
+		string[] keys = path.Split(new char[]
 		{
 			'>'
 		});
 		XMLNode xmlnode = this;
 		XMLNodeList xmlnodeList = null;
-		bool flag = false;
-		object obj;
-		for (int i = 0; i < array.Length; i++)
+		bool inList = false;
+		object value;
+		for (int i = 0; i < keys.Length; i++)
 		{
-			if (flag)
+			if (inList)
 			{
-				xmlnode = (XMLNode)xmlnodeList[int.Parse(array[i])];
-				obj = xmlnode;
-				flag = false;
+				xmlnode = (XMLNode)xmlnodeList[int.Parse(keys[i])];
+				inList = false;
 			}
 			else
 			{
-				obj = xmlnode[array[i]];
-				if (obj is ArrayList)
+				value = xmlnode[keys[i]];
+				if (value is ArrayList)
 				{
-					xmlnodeList = (XMLNodeList)obj;
-					flag = true;
+					xmlnodeList = (XMLNodeList)value;
+					inList = true;
 				}
 				else
 				{
-					return obj;
+					return value;
 				}
 			}
 		}
-		if (flag)
+		if (inList)
 		{
 			return xmlnodeList;
 		}

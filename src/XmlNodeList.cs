@@ -8,8 +8,7 @@ public class XMLNodeList : ArrayList
 {
 	public XMLNode Pop()
 	{
-		XMLNode result = null;
-		result = (XMLNode)this[base.Count - 1];
+		XMLNode result = (XMLNode)this[base.Count - 1];
 		base.Remove(result);
 		return result;
 	}
