@@ -27,7 +27,7 @@ public partial class ActionNode: Node
     /// <summary>
     /// 动作持续时间
     /// </summary>
-    float _duration = 0.05f;
+    float _duration = MIN_TIMESCALE;
 
     public ActionNode() { }
     public ActionNode(ActionType type){

@@ -22,13 +22,12 @@ public class AnimationController {
 
         foreach (var action in imageData.Actions)
         {
-            var data = action;
-            if (time < data.Start)
+            if (time < action.Start)
                 continue;
-            else if (time > data.End)
-                _AfterEnd(imageData, data, ref asset, time, ref _pos, ref _scale, ref _quaternion, ref _alpha);
+            else if (time > action.End)
+                _AfterEnd(imageData, action, ref asset, time, ref _pos, ref _scale, ref _quaternion, ref _alpha);
             else
-                _DuringAction(imageData, data, time, ref asset, ref _pos, ref _scale, ref _quaternion, ref _alpha);
+                _DuringAction(imageData, action, time, ref asset, ref _pos, ref _scale, ref _quaternion, ref _alpha);
         }
 
         position = _pos;

@@ -177,14 +177,14 @@ public class DataObserver
                         break;
                 }
             }
-                _selection.AddRange(nodes);
-                foreach (var node in nodes)
+            _selection.AddRange(nodes);
+            foreach (var node in nodes)
+            {
+                if (_listener.ContainsKey(node) && _listener[node].OnSelect != null)
                 {
-                    if (_listener.ContainsKey(node) && _listener[node].OnSelect != null)
-                    {
-                        _listener[node].OnSelect(true);
-                    }
+                    _listener[node].OnSelect(true);
                 }
+            }
             if (OnSelect != null)
             {
                 OnSelect(nodes);

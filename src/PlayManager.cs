@@ -860,7 +860,6 @@ public class PlayManager : MonoBehaviour
         _time = 0;
     }
 
-    private static Dictionary<string, int> ah;
     // 根据节点的类型实例化节点内的资源
     // 资源分为文字、图片、视频三种，每种资源一个预制体，根据节点类型来进行实例
     private void _InstantiateAssets(Node asset, Transform parent = null)
