@@ -219,10 +219,10 @@ public class Node : IComparable<Node>
     {
         foreach (Node node in srcNode.Children)
         {
-            Node node1 = ObjectCopier.DeepClone<Node>(node);
-            node1.Init();
-            this.AddChild(node1, node.Level);
-            node1.DeepCloneChildren(node);
+            Node clone = ObjectCopier.DeepClone<Node>(node);
+            clone.Init();
+            this.AddChild(clone, node.Level);
+            clone.DeepCloneChildren(node);
         }
     }
 }
